@@ -1,0 +1,13 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace GalmeVo
+{
+    public partial class BaseMVVM : ObservableObject
+    {
+        [ObservableProperty]
+        bool isBusy;
+        [ObservableProperty]
+        string title;
+        public bool IsNotBusy => !IsBusy;
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalmeVo.Pages;
+
+public partial class LogoutMessagePage : ContentPage
+{
+	public LogoutMessagePage()
+	{
+		InitializeComponent();
+	}
+}

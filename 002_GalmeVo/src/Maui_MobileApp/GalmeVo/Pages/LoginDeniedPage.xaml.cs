@@ -1,0 +1,9 @@
+namespace GalmeVo.Pages;
+
+public partial class LoginDeniedPage : ContentPage
+{
+	public LoginDeniedPage()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,12 @@
+using GalmeVo.BusinessLayer;
+using GalmeVo.Services;
+
+namespace GalmeVo.Pages
+{
+    public class AboutUsPageViewModel : BaseMVVM 
+    {
+        public AboutUsPageViewModel() 
+        {
+        }
+    }
+}

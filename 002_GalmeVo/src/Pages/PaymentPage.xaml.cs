@@ -1,0 +1,23 @@
+using GalmeVo.CommonMethods;
+
+namespace GalmeVo.Pages;
+
+public partial class PaymentPage : ContentPage
+{
+    PaymentPageViewModel _viewMode;
+    public PaymentPage(PaymentPageViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = _viewMode = viewModel;
+       
+        IsBusy = true;
+    }
+    private void WebView_Navigated(object sender, WebNavigatedEventArgs e)
+    {
+        IsBusy = false;
+    }
+    private void WebView_Navigating(object sender, WebNavigatingEventArgs e)
+    {
+        IsBusy = true;
+    }
+}

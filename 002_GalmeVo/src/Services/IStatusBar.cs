@@ -1,0 +1,8 @@
+namespace GalmeVo.Services
+{
+    public interface IStatusBar
+    {
+        void HideStatusBar();
+        void ShowStatusBar();
+    }
+}

@@ -1,0 +1,512 @@
+using Microsoft.Maui.Networking;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using NormeDex;
+using NormeDex.DTO;
+using System.Net.Http;
+using System.Text;
+using Microsoft.Maui;
+using System.Reflection.PortableExecutable;
+using GalmeVo.Models.Request;
+using GalmeVo.Models.Response;
+using GalmeVo.Models;
+using System.Security.Policy;
+using System.Runtime.CompilerServices;
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using NormeDex.MasterData;
+
+namespace GalmeVo.Services
+{
+    public class CashData
+    {
+        public string Key { get; set; }
+        public DateTime ExpDateTime { get; set; }
+        public string JsonString { get; set; }
+    }
+
+    public class MyApiService : IMyApiService
+    {
+        private readonly IConnectivity connectivity;
+        private readonly ILogger<MyApiService> logger;
+        private readonly HttpClient _httpClient;
+
+        public MyApiService(IConnectivity connectivity, ILogger<MyApiService> logger)
+        {
+            this.connectivity = connectivity;
+            this.logger = logger;
+            _httpClient = new HttpClient();
+            _httpClient.BaseAddress = new Uri(AppConstants.BASE_URL);
+        }
+
+        public async Task<string> SendOTP(string cCode, string mobileno, string otp)
+        {
+            string JSonData = "";
+
+            try
+            {
+                ChkNetConnectivity();
+
+                var content = new StringContent(JsonConvert.SerializeObject(""), Encoding.UTF8, "application/json");
+                var response = await _httpClient.PostAsync($"{AppConstants.URL_SendOTP}?cCode={cCode}&mobileno={mobileno}&otp={otp}", content);
+                if (response.IsSuccessStatusCode)
+                {
+                    JSonData = await response.Content.ReadAsStringAsync();
+                }
+                else
+                {
+                    throw new Exception("User Not Found") { Source = AppConstants.ErrorSource };
+                }
+
+            }
+            catch (Exception ex)
+            {
+                if (ex.Source == AppConstants.ErrorSource)
+                {
+                    JSonData = ex.Message;
+                }
+                else
+                {
+                    JSonData = "Er1011: Please try after some time";
+                }
+            }
+            return JSonData;
+        }
+
+ 
+
+        public async Task<VerifyOTP_DTO> VerifyOTP(string cCode, string mobileno, string otp)
+        {
+            VerifyOTP_DTO OutData = new VerifyOTP_DTO();
+            try
+            {
+                ChkNetConnectivity();
+
+                var content = new StringContent(JsonConvert.SerializeObject(""), Encoding.UTF8, "application/json");
+                string DeviceToken = "";
+                var response = await _httpClient.PostAsync($"{AppConstants.URL_VerifyOTP}?cCode={cCode}&mobileno={mobileno}&otp={otp}&DeviceToken={DeviceToken}", content);
+                if (response.IsSuccessStatusCode)
+                {
+                    string V = await response.Content.ReadAsStringAsync();
+                    OutData = JsonConvert.DeserializeObject<VerifyOTP_DTO>(V) ?? new VerifyOTP_DTO();
+                }
+                else
+                {
+                    throw new Exception("OTP Not Verify") { Source = AppConstants.ErrorSource };
+                }
+            }
+            catch (Exception ex)
+            {
+                if (ex.Source == AppConstants.ErrorSource)
+                {
+                    OutData.Message = ex.Message;
+                }
+                else
+                {
+                    OutData.Message = "Er1012: Please try after some time";
+                }
+            }
+
+            return OutData;
+        }
+
+
+        public async Task<LoginResultDTO> Login(LoginReqDTO User)
+        {
+            LoginResultDTO tokenUser = new LoginResultDTO();
+            try
+            {
+                ChkNetConnectivity();
+                var content = new StringContent(JsonConvert.SerializeObject(User), Encoding.UTF8, "application/json");
+                var response = await _httpClient.PostAsync(AppConstants.URL_LOGIN, content);
+                if (response.IsSuccessStatusCode)
+                {
+                    tokenUser = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+                }
+                else
+                {
+                    throw new Exception("User Not Found") { Source = AppConstants.ErrorSource };
+                }
+            }
+            catch (Exception ex)
+            {
+                if (ex.Source == AppConstants.ErrorSource)
+                {
+                    tokenUser.Message = ex.Message;
+                }
+                else
+                {
+                    tokenUser.Message = "Er1011: Please try after some time";
+                }
+            }
+
+            return tokenUser;
+        }
+
+
+
+
+        #region Register
+        public async Task<LoginResultDTO> Register(RegisterReq Request)
+        {
+            LoginResultDTO result = new LoginResultDTO();
+            try
+            {
+                ChkNetConnectivity();
+                var content = new StringContent(JsonConvert.SerializeObject(Request), Encoding.UTF8, "application/json");
+                var response = await _httpClient.PostAsync(AppConstants.URL_REGISTER, content);
+                if (response.IsSuccessStatusCode)
+                {
+                    result = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+                }
+                else
+                {
+                    throw new Exception("Server Error");
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex.Message);
+                throw;
+            }
+            return result;
+        }
+        #endregion
+
+
+        #region GetToken
+        public async Task<LoginResultDTO> GetRefreshToken(string RefreshToken,string Token)
+        {
+            ChkNetConnectivity();
+            LoginResultDTO tokenUser = new LoginResultDTO();
+              var content = new StringContent(JsonConvert.SerializeObject(RefreshToken), Encoding.UTF8, "application/json");
+            AddHeaders(Token);
+            var response = await _httpClient.PostAsync(AppConstants.URL_RAFRESHTOKEN + "/?RefreshToken=" + RefreshToken, content);
+            if (response.IsSuccessStatusCode)
+            {
+                tokenUser = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+            }
+            return tokenUser;
+        }
+    #endregion
+
+        #region ChangePassword
+        public async Task<ChangePasswordResponse> ChangePassword(ChangePasswordReq Request)
+        {
+            string JsonString = JsonConvert.SerializeObject(Request);
+            return await this.PostAsync<ChangePasswordResponse>(AppConstants.URL_CHANGE_PASSWORD, JsonString, "ChangePassword", 1, true);
+        }
+        #endregion
+
+
+        #region GetVideoCatList
+        public async Task<List<VideoCatDTO>> GetVideoCatList()
+        {
+            List<VideoCatDTO> OutData = new List<VideoCatDTO>();
+            try
+            {
+                ChkNetConnectivity();
+                OutData = await GetAsync<List<VideoCatDTO>>(AppConstants.URL_GetVideoCatList, "UserList_URL_GetVideoCatList", 10, false);
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex.Message);
+            }
+            return OutData;
+        }
+        #endregion
+
+
+        #region GetLatestVideoOrder
+        public async Task<VideoOrderDTO> GetLatestVideoOrder(int VideoCatId)
+        {
+            VideoOrderDTO OutData = new VideoOrderDTO();
+            try
+            {
+                ChkNetConnectivity();
+                OutData = await GetAsync<VideoOrderDTO>($"{AppConstants.URL_GetLatestVideoOrder}?VideoCatId={VideoCatId}", $"URL_GetLatestVideoOrder{VideoCatId}", 1, true);
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex.Message);
+            }
+            return OutData;
+        }
+        #endregion
+
+
+        #region GetVideoList
+        public async Task<List<VideoDTO>> GetVideoList(VideoListReq RequestObj)
+        {
+            List<VideoDTO> OutData = new List<VideoDTO>();
+            try
+            {
+                ChkNetConnectivity();
+                string key = $"GetVideoList{RequestObj.VideoCatId}{RequestObj.PageNo}{RequestObj.PageSize}";
+                string JsonString = JsonConvert.SerializeObject(RequestObj);
+                logger.LogInformation(JsonString);
+                OutData = await PostAsync<List<VideoDTO>>(AppConstants.URL_GetVideoList, JsonString, key, 10, false);
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex.Message);
+            }
+            return OutData;
+        }
+        #endregion
+
+        public async Task<VideoDTO> GetDetailsOfVideo(int VideoId)
+        {
+            VideoDTO OutData = new VideoDTO();
+            try
+            {
+                ChkNetConnectivity();
+                OutData = await GetAsync<VideoDTO>($"{AppConstants.URL_GetDetailsOfVideo}?VideoId={VideoId}", $"GetDetailsOfVideo{VideoId}", 10, false);
+            }
+            catch (Exception ex)
+            {
+                logger.LogError(ex.Message);
+            }
+            return OutData;
+        }
+
+      
+
+
+
+
+
+        #region npm_builder
+        private async Task<T> GetAsync<T>(string url, string key, int mins = 1, bool forceRefresh = false)
+        {
+            CashData cashData = new CashData();
+            try
+            {
+                if (connectivity.NetworkAccess != NetworkAccess.Internet)
+                {
+                    cashData = GetCashData(key);
+                }
+                else
+                {
+                    if (forceRefresh == false && CashDataIsExpired(key) == false)
+                    {
+                        cashData = GetCashData(key);
+                    }
+                    else 
+                    {
+                        string token = await RefreshToken();
+                        AddHeaders(token);
+                        cashData.JsonString = await _httpClient.GetStringAsync(url);
+                        SetCashData(key, mins, cashData.JsonString);
+                    }
+                }
+                if (!string.IsNullOrWhiteSpace(cashData.JsonString))
+                {
+                    var settings = new JsonSerializerSettings
+                    {
+                        MissingMemberHandling = MissingMemberHandling.Ignore
+                    };
+                    return JsonConvert.DeserializeObject<T>(cashData.JsonString, settings);
+                }
+                return await Task.FromResult(default(T));
+            }
+            catch (Exception)
+            {
+                return await Task.FromResult(default(T));
+            }
+        }
+
+        private async Task<T> PostAsync<T>(string url, string JsonString, string key, int mins = 1, bool forceRefresh = false)
+        {
+            CashData cashData = new CashData();
+            try
+            {
+                if (connectivity.NetworkAccess != NetworkAccess.Internet)
+                {
+                    cashData = GetCashData(key);
+                }
+                else
+                {
+                    if (forceRefresh == false && CashDataIsExpired(key) == false)
+                    {
+                        cashData = GetCashData(key);
+                    }
+                    else
+                    {
+                        string token = await RefreshToken();
+                        var content = new StringContent(JsonString, Encoding.UTF8, "application/json");
+                        AddHeaders(token);
+                        var response = await _httpClient.PostAsync(url, content);
+                        string jsonString = await response.Content.ReadAsStringAsync();
+                        var settings = new JsonSerializerSettings
+                        {
+                            MissingMemberHandling = MissingMemberHandling.Ignore
+                        };
+                        var result = JsonConvert.DeserializeObject<T>(jsonString, settings);
+                        cashData.JsonString = Convert.ToString(jsonString);
+                        SetCashData(key, mins, cashData.JsonString);
+                    }
+                }
+                if (!string.IsNullOrWhiteSpace(cashData.JsonString))
+                {
+                    var settings = new JsonSerializerSettings
+                    {
+                        MissingMemberHandling = MissingMemberHandling.Ignore
+                    };
+
+                    if (typeof(T).FullName == "System.String")
+                    {
+                        return (T)Convert.ChangeType(cashData.JsonString, typeof(T));
+                    }
+                    else
+                    {
+                        return JsonConvert.DeserializeObject<T>(cashData.JsonString, settings);
+                    }
+                }
+                return await Task.FromResult(default(T));
+            }
+            catch (Exception)
+            {
+                return await Task.FromResult(default(T));
+            }
+        }
+        #endregion
+
+
+        #region common
+        private void AddHeaders(string Token)
+        {
+            string AuthToken = "Bearer " + Token;
+            var authorization = _httpClient.DefaultRequestHeaders.FirstOrDefault(x => x.Key == "Authorization");
+            if (authorization.Value != null)
+            {
+                if (string.IsNullOrWhiteSpace(authorization.Value.FirstOrDefault(x => x == AuthToken)))
+                {
+                    _httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthToken);
+                    _httpClient.DefaultRequestHeaders.Add("my-token", Token);
+                }
+            }
+            else
+            {
+                _httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthToken);
+                _httpClient.DefaultRequestHeaders.Add("my-token", Token);
+            }
+        }
+        #endregion
+
+        #region Cashing
+        private bool CashDataIsExpired(string key)
+        {
+            bool isCashDataExpired = true;
+            if (GetCashData(key).ExpDateTime > DateTime.UtcNow)
+            {
+                isCashDataExpired = false;
+            }
+            return isCashDataExpired;
+        }
+
+        private CashData GetCashData(string key)
+        {
+            CashData cashData = new CashData();
+            try
+            {
+                string temp = MasterClass.GetSettings(key) ?? "";
+                if (!string.IsNullOrWhiteSpace(temp))
+                {
+                    cashData = JsonConvert.DeserializeObject<CashData>(temp);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return cashData;
+        }
+
+        private void SetCashData(string key, int mins, string JsonString)
+        {
+            try
+            {
+                if (!string.IsNullOrWhiteSpace(JsonString) && !string.IsNullOrWhiteSpace(key))
+                {
+                    CashData cashData = new CashData();
+                    cashData.ExpDateTime = DateTime.UtcNow.AddMinutes(mins);
+                    cashData.Key = key;
+                    cashData.JsonString = JsonString;
+
+                    MasterClass.SaveSettings(key, JsonConvert.SerializeObject(cashData));
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        #endregion
+
+        #region Permission
+
+        public async Task<string> RefreshToken()
+        {
+            string Token = "";
+            try
+            {
+                await Task.CompletedTask;
+
+                UserSession userInfo = MasterClass.GetUserInfo();
+                string token = userInfo.Token ?? "", refreshToken = userInfo.RefreshToken ?? "";
+                if (!string.IsNullOrWhiteSpace(token))
+                {
+                    var jwtHandler = new JwtSecurityTokenHandler();
+
+                    var jwt = jwtHandler.ReadToken(token);
+                    DateTime dtTokenValidTo = jwt.ValidTo;
+                    var RelamingMinute = DateTime.UtcNow.AddMinutes(1);
+                    if (dtTokenValidTo < RelamingMinute)
+                    {
+                        Token = token;
+                    }
+                    else
+                    {
+                        Token = token;
+                    }
+                }
+                else
+                {
+                    throw new Exception("User logout") { Source = AppConstants.ErrorSource };
+                }
+            }
+            catch (Exception ex)
+            {
+                if (ex.Message.ToString() == "User logout")
+                {
+                    await Shell.Current.GoToAsync("//LoginPage");
+                }
+                else if (ex.Source == AppConstants.ErrorSource)
+                {
+                    await MasterClass.ShowToast(ex.Message);
+                }
+                else
+                {
+                    await MasterClass.ShowToast("System Error in Login.");
+                }
+            }
+            return Token;
+        }
+        #endregion
+
+
+        #region utils
+        private void ChkNetConnectivity()
+        {
+
+            if (connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                MasterClass.ShowToast($"Network is Not Available").Wait();
+                throw new Exception("Network is Not Available") { Source = AppConstants.ErrorSource };
+            }
+        }
+        #endregion
+
+
+
+    }
+}

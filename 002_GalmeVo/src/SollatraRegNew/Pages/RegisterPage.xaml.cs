@@ -1,0 +1,10 @@
+namespace GalmeVo.Pages;
+
+public partial class RegisterPage : ContentPage
+{
+	public RegisterPage(RegisterPageViewModel viewModel)
+	{
+		InitializeComponent();
+		BindingContext = viewModel;
+	}
+}

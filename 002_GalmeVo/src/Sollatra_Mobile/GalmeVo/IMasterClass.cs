@@ -1,0 +1,7 @@
+namespace GalmeVo
+{
+    public interface IMasterClass
+    {
+        Task ShowToast(string Message);
+    }
+}
