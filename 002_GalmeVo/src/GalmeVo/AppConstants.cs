@@ -12,7 +12,7 @@ namespace GalmeVo
         public static string ErrorSource = "App";
         public static string MY_TOKEN = "MyToken";
 
-        public static string BASE_URL = "https://www.learning-portal.example/";
+        public static string BASE_URL = Environment.GetEnvironmentVariable("GALMEVO_BASE_URL") ?? "https://www.learning-portal.example/";
         public static string URL_SendOTP = BASE_URL + @"api/Auth/SendOTP";
         public static string URL_VerifyOTP = BASE_URL + @"api/Auth/VerifyOTP";
         public static string URL_LOGIN = BASE_URL + @"api/Auth/Login";

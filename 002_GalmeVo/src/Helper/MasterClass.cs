@@ -1,6 +1,4 @@
 using Android.Content.PM;
-using Android.Media;
-using Android.Net.Wifi.Aware;
 using Android.Runtime;
 using Android.Views;
 using CommunityToolkit.Maui.Alerts;

@@ -1,4 +1,3 @@
-using GalmeVo.BusinessLayer;
 using GalmeVo.Services;
 
 namespace GalmeVo.Pages

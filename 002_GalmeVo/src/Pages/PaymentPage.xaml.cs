@@ -1,4 +1,3 @@
-using GalmeVo.CommonMethods;
 
 namespace GalmeVo.Pages;
 

@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Layouts;
-using GalmeVo.CommonMethods;
 using System.Threading.Tasks;
 
 namespace GalmeVo.Pages;

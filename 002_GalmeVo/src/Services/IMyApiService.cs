@@ -7,11 +7,11 @@ namespace GalmeVo.Services
     public interface IMyApiService
     {
 
-        Task<LoginResultDTO> Login(LoginReqDTO User);
+        Task<RegisterResponse> Login(LoginReqDTO User);
 
-        Task<LoginResultDTO> Register(RegisterReq Request);
+        Task<RegisterResponse> Register(RegisterReq Request);
 
-        Task<LoginResultDTO> GetRefreshToken(string RefreshToken, string Token);
+        Task<RegisterResponse> GetRefreshToken(string RefreshToken, string Token);
 
         Task<ChangePasswordResponse> ChangePassword(ChangePasswordReq Request);
 

@@ -14,7 +14,6 @@ using System.Security.Policy;
 using System.Runtime.CompilerServices;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
-using NormeDex.MasterData;
 
 namespace GalmeVo.Services
 {
@@ -111,9 +110,9 @@ namespace GalmeVo.Services
         }
 
 
-        public async Task<LoginResultDTO> Login(LoginReqDTO User)
+        public async Task<RegisterResponse> Login(LoginReqDTO User)
         {
-            LoginResultDTO tokenUser = new LoginResultDTO();
+            RegisterResponse tokenUser = new RegisterResponse();
             try
             {
                 ChkNetConnectivity();
@@ -121,7 +120,7 @@ namespace GalmeVo.Services
                 var response = await _httpClient.PostAsync(AppConstants.URL_LOGIN, content);
                 if (response.IsSuccessStatusCode)
                 {
-                    tokenUser = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+                    tokenUser = JsonConvert.DeserializeObject<RegisterResponse>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -147,9 +146,9 @@ namespace GalmeVo.Services
 
 
         #region Register
-        public async Task<LoginResultDTO> Register(RegisterReq Request)
+        public async Task<RegisterResponse> Register(RegisterReq Request)
         {
-            LoginResultDTO result = new LoginResultDTO();
+            RegisterResponse result = new RegisterResponse();
             try
             {
                 ChkNetConnectivity();
@@ -157,7 +156,7 @@ namespace GalmeVo.Services
                 var response = await _httpClient.PostAsync(AppConstants.URL_REGISTER, content);
                 if (response.IsSuccessStatusCode)
                 {
-                    result = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+                    result = JsonConvert.DeserializeObject<RegisterResponse>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -175,16 +174,16 @@ namespace GalmeVo.Services
 
 
         #region GetToken
-        public async Task<LoginResultDTO> GetRefreshToken(string RefreshToken,string Token)
+        public async Task<RegisterResponse> GetRefreshToken(string RefreshToken,string Token)
         {
             ChkNetConnectivity();
-            LoginResultDTO tokenUser = new LoginResultDTO();
+            RegisterResponse tokenUser = new RegisterResponse();
               var content = new StringContent(JsonConvert.SerializeObject(RefreshToken), Encoding.UTF8, "application/json");
             AddHeaders(Token);
             var response = await _httpClient.PostAsync(AppConstants.URL_RAFRESHTOKEN + "/?RefreshToken=" + RefreshToken, content);
             if (response.IsSuccessStatusCode)
             {
-                tokenUser = JsonConvert.DeserializeObject<LoginResultDTO>(await response.Content.ReadAsStringAsync());
+                tokenUser = JsonConvert.DeserializeObject<RegisterResponse>(await response.Content.ReadAsStringAsync());
             }
             return tokenUser;
         }
@@ -205,7 +204,7 @@ namespace GalmeVo.Services
             List<VideoCatDTO> OutData = new List<VideoCatDTO>();
             try
             {
-                ChkNetConnectivity();
+                ChkNetConnectivity(true);
                 OutData = await GetAsync<List<VideoCatDTO>>(AppConstants.URL_GetVideoCatList, "UserList_URL_GetVideoCatList", 10, false);
             }
             catch (Exception ex)
@@ -223,7 +222,7 @@ namespace GalmeVo.Services
             VideoOrderDTO OutData = new VideoOrderDTO();
             try
             {
-                ChkNetConnectivity();
+                ChkNetConnectivity(true);
                 OutData = await GetAsync<VideoOrderDTO>($"{AppConstants.URL_GetLatestVideoOrder}?VideoCatId={VideoCatId}", $"URL_GetLatestVideoOrder{VideoCatId}", 1, true);
             }
             catch (Exception ex)
@@ -241,7 +240,7 @@ namespace GalmeVo.Services
             List<VideoDTO> OutData = new List<VideoDTO>();
             try
             {
-                ChkNetConnectivity();
+                ChkNetConnectivity(true);
                 string key = $"GetVideoList{RequestObj.VideoCatId}{RequestObj.PageNo}{RequestObj.PageSize}";
                 string JsonString = JsonConvert.SerializeObject(RequestObj);
                 logger.LogInformation(JsonString);
@@ -260,7 +259,7 @@ namespace GalmeVo.Services
             VideoDTO OutData = new VideoDTO();
             try
             {
-                ChkNetConnectivity();
+                ChkNetConnectivity(true);
                 OutData = await GetAsync<VideoDTO>($"{AppConstants.URL_GetDetailsOfVideo}?VideoId={VideoId}", $"GetDetailsOfVideo{VideoId}", 10, false);
             }
             catch (Exception ex)
@@ -382,6 +381,8 @@ namespace GalmeVo.Services
             {
                 if (string.IsNullOrWhiteSpace(authorization.Value.FirstOrDefault(x => x == AuthToken)))
                 {
+                    _httpClient.DefaultRequestHeaders.Remove("Authorization");
+                    _httpClient.DefaultRequestHeaders.Remove("my-token");
                     _httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthToken);
                     _httpClient.DefaultRequestHeaders.Add("my-token", Token);
                 }
@@ -495,13 +496,14 @@ namespace GalmeVo.Services
 
 
         #region utils
-        private void ChkNetConnectivity()
+        private void ChkNetConnectivity(bool IsCacheServed = false)
         {
 
             if (connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 MasterClass.ShowToast($"Network is Not Available").Wait();
-                throw new Exception("Network is Not Available") { Source = AppConstants.ErrorSource };
+                if (!IsCacheServed)
+                    throw new Exception("Network is Not Available") { Source = AppConstants.ErrorSource };
             }
         }
         #endregion

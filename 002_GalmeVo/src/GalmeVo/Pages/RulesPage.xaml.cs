@@ -1,4 +1,3 @@
-using Font = Microsoft.Maui.Font;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Microsoft.Maui.Controls;
 using Application = Microsoft.Maui.Controls.Application;

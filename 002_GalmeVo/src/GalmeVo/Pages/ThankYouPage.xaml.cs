@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Font = Microsoft.Maui.Font;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Microsoft.Maui.Controls;
 using Application = Microsoft.Maui.Controls.Application;

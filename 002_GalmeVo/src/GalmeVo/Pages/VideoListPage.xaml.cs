@@ -6,19 +6,14 @@ using GalmeVo.Pages;
 using GalmeVo.Services;
 using Application = Microsoft.Maui.Controls.Application;
 using Page = Microsoft.Maui.Controls.Page;
-using ProgressBar = Microsoft.Maui.Controls.ProgressBar;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
-using CustomControl;
 using CommunityToolkit.Maui.Core;
-using Microsoft.Maui.Controls.Shapes;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using Shell = Microsoft.Maui.Controls.Shell;
-using Microsoft.Maui.Controls.Xaml;
 using System.Reflection.Emit;
-using DTO;
 
 namespace GalmeVo.Pages;
 

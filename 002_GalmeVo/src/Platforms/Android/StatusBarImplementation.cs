@@ -1,7 +1,5 @@
 using Android.Content;
-using Android.Graphics.Drawables;
 using Android.Views;
-using Android.Widget;
 using GalmeVo.Services;
 
 namespace GalmeVo.Platforms.Android

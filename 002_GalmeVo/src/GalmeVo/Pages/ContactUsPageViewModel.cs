@@ -1,0 +1,6 @@
+namespace GalmeVo.Pages
+{
+    public class ContactUsPageViewModel : BaseMVVM
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalmeVo.Models.Response
+{
+    public class ChangePasswordResponse
+    {
+        public string Message { get; set; }
+    }
+}
