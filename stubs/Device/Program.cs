@@ -111,7 +111,7 @@ static async Task Run(string command, string rest)
     }
 }
 
-// Waits until the app's work is done (nothing busy, the screen unchanged for half a second), then renders the screen.
+// Waits until the app's work is done (the view model not busy, the screen unchanged for half a second), then renders the screen.
 static string Settle()
 {
     string screen = "", last = "";
@@ -120,7 +120,7 @@ static string Settle()
         Thread.Sleep(50);
         try { screen = Render(); } catch (InvalidOperationException) { continue; }
         var page = Shell.Current?.CurrentPage;
-        var busy = page?.IsBusy == true || page?.BindingContext?.GetType().GetProperty("IsBusy")?.GetValue(page.BindingContext) is true;
+        var busy = page?.BindingContext?.GetType().GetProperty("IsBusy")?.GetValue(page.BindingContext) is true;
         still = screen == last && !busy ? still + 1 : 0;
         last = screen;
     }
@@ -164,5 +164,6 @@ static string Brief(object? value) => value switch
 {
     null => "",
     string or ValueType or ImageSource => value.ToString()!,
-    _ => string.Join(", ", value.GetType().GetProperties().Select(p => $"{p.Name}={p.GetValue(value)}")),
+    _ => string.Join(", ", value.GetType().GetProperties().Select(p => (p.Name, Value: p.GetValue(value)?.ToString()))
+        .Where(p => !string.IsNullOrEmpty(p.Value)).Select(p => $"{p.Name}={p.Value}")),
 };

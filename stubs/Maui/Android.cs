@@ -37,15 +37,10 @@ namespace Android.Content
     {
         public Intent(Context context, Type type) => Type = type;
         internal Type Type { get; }
-        internal Dictionary<string, string> Extras { get; } = new();
 
         public Intent AddFlags(ActivityFlags flags) => this;
 
-        public Intent PutExtra(string name, string value)
-        {
-            Extras[name] = value;
-            return this;
-        }
+        public Intent PutExtra(string name, string value) => this;
     }
 }
 
@@ -61,11 +56,9 @@ namespace Android.Views
 
     public class Window
     {
-        public WindowManagerFlags Flags { get; private set; }
+        public void AddFlags(WindowManagerFlags flags) { }
 
-        public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-
-        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
+        public void ClearFlags(WindowManagerFlags flags) { }
     }
 }
 

@@ -231,16 +231,11 @@ namespace Microsoft.Maui.Controls
 
     public enum WebNavigationResult { Success, Failure }
 
-    public class WebNavigatingEventArgs : EventArgs
-    {
-        public WebNavigatingEventArgs(string url) => Url = url;
-        public string Url { get; }
-    }
+    public class WebNavigatingEventArgs : EventArgs { }
 
     public class WebNavigatedEventArgs : EventArgs
     {
-        public WebNavigatedEventArgs(string url, WebNavigationResult result) => (Url, Result) = (url, result);
-        public string Url { get; }
+        public WebNavigatedEventArgs(WebNavigationResult result) => Result = result;
         public WebNavigationResult Result { get; }
     }
 
@@ -267,7 +262,7 @@ namespace Microsoft.Maui.Controls
 
         async Task Load(string url)
         {
-            Navigating?.Invoke(this, new WebNavigatingEventArgs(url));
+            Navigating?.Invoke(this, new WebNavigatingEventArgs());
             var result = WebNavigationResult.Success;
             try
             {
@@ -278,7 +273,7 @@ namespace Microsoft.Maui.Controls
                 Text = ex.Message;
                 result = WebNavigationResult.Failure;
             }
-            Navigated?.Invoke(this, new WebNavigatedEventArgs(url, result));
+            Navigated?.Invoke(this, new WebNavigatedEventArgs(result));
         }
     }
 

@@ -48,9 +48,11 @@ namespace Microsoft.Maui.Storage
 
     public class FileResult
     {
-        public FileResult(string fullPath) => FullPath = fullPath;
-        public string FullPath { get; }
-        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
+        readonly string fullPath;
+
+        public FileResult(string fullPath) => this.fullPath = fullPath;
+
+        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(fullPath));
     }
 
     public class FilePicker

@@ -23,8 +23,7 @@ namespace Microsoft.Maui
 
     public readonly struct CornerRadius
     {
-        public CornerRadius(double uniformRadius) => Radius = uniformRadius;
-        public double Radius { get; }
+        public CornerRadius(double uniformRadius) { }
     }
 }
 
