@@ -18,6 +18,17 @@ namespace Android.Runtime
 
 namespace Android.OS
 {
+    public enum BuildVersionCodes { O = 26 }
+
+    // The phone that the Device plays runs Android 14 (API 34).
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => (BuildVersionCodes)34;
+        }
+    }
+
     public class Bundle
     {
         internal readonly Dictionary<string, string> Values = new();

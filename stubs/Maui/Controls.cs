@@ -168,11 +168,9 @@ namespace Microsoft.Maui.Controls
                 ?? throw new ArgumentException($"unable to figure out route for: {route}");
             var services = IPlatformApplication.Current!.Services;
             var page = (Page)(services.GetService(type) ?? Activator.CreateInstance(type)!);
-            if (parameters is { Count: > 0 })
-            {
-                (page as IQueryAttributable)?.ApplyQueryAttributes(parameters);
-                (page.BindingContext as IQueryAttributable)?.ApplyQueryAttributes(parameters);
-            }
+            parameters ??= new Dictionary<string, object>();
+            (page as IQueryAttributable)?.ApplyQueryAttributes(parameters);
+            (page.BindingContext as IQueryAttributable)?.ApplyQueryAttributes(parameters);
             lock (stack)
             {
                 if (route.StartsWith("//")) stack.Clear();

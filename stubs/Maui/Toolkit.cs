@@ -54,17 +54,21 @@ namespace CommunityToolkit.Maui.Alerts
     public class Snackbar : ISnackbar
     {
         string text = "", actionButtonText = "";
+        TimeSpan duration;
+        DateTime shownUntil;
+        static Snackbar? last;
 
-        // The last snackbar shown, whose action the Device's `snack` presses.
-        public static Snackbar? Last { get; private set; }
+        // The snackbar on the screen (the last one shown, until its duration ends), whose action the Device's `snack` presses.
+        public static Snackbar? Last => last is not null && DateTime.UtcNow < last.shownUntil ? last : null;
         public Action? Action { get; private set; }
 
         public static ISnackbar Make(string message, Action? action = null, string actionButtonText = "OK", TimeSpan? duration = null, SnackbarOptions? visualOptions = null) =>
-            new Snackbar { text = message, Action = action, actionButtonText = actionButtonText };
+            new Snackbar { text = message, Action = action, actionButtonText = actionButtonText, duration = duration ?? TimeSpan.FromSeconds(3) };
 
         public Task Show(CancellationToken token = default)
         {
-            Last = this;
+            last = this;
+            shownUntil = DateTime.UtcNow + duration;
             Console.WriteLine($"Snackbar: {text}" + (Action is null ? "" : $" [{actionButtonText}]"));
             return Task.CompletedTask;
         }

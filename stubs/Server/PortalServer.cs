@@ -82,8 +82,10 @@ public sealed class PortalServer : IAsyncDisposable
 
     void MapAuth()
     {
-        app.MapPost("api/Auth/SendOTP", (string cCode, string mobileno, string otp) =>
+        // The server makes the OTP itself: the code goes only to the number, never from or to the app.
+        app.MapPost("api/Auth/SendOTP", (string cCode, string mobileno) =>
         {
+            var otp = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
             lock (gate) otps[cCode + mobileno] = otp;
             Console.WriteLine($"SMS to +{cCode}{mobileno}: {otp} is your OTP for the learning portal");
             return Results.Text("OK");

@@ -24,10 +24,13 @@ public class JobTests
         Assert.IsType<LoginPage>(Shown);
         Assert.Equal("App Version : 1.0", ((Label)Shell.Current!.FlyoutFooter!).Text);
         await SignIn(Asha, "asha@123");
+        var signedIn = AppConstants.UserBasicDetail!.Token;
+        Thread.Sleep(1000);
 
         Start(fresh: false);
         Until(() => Shown is HomePage);
         Assert.Equal("Asha Patil", Vm<HomeViewModel>().UserFullName);
+        Assert.NotEqual(signedIn, MasterClass.GetUserInfo().Token);
     }
 
     [Fact]
@@ -41,6 +44,9 @@ public class JobTests
         Start();
         await SignInByOtp("9811111111");
         Assert.Equal("919811111111", Vm<RegisterPageViewModel>().NUserData.MobileNo);
+
+        await new HttpClient().PostAsync(BaseUrl + "api/Auth/SendOTP?cCode=91&mobileno=9800000001&otp=123456", null);
+        Assert.Equal("Wrong OTP", (await AppServices.GetRequiredService<IMyApiService>().VerifyOTP("91", "9800000001", "123456")).Message);
     }
 
     [Fact]
@@ -71,6 +77,7 @@ public class JobTests
         var header = (ShellheaderTemplateViewModel)((BindableObject)Shell.Current!.FlyoutHeader!).BindingContext!;
         Assert.Equal("Kiran More", header.UserFullName);
         Assert.Equal(new byte[] { 1, 2, 3 }, await new HttpClient().GetByteArrayAsync(header.ProfileImg));
+        Assert.Equal(16, JsonConvert.DeserializeObject<LoginReqDTO>(MasterClass.GetSettings("LoginReq"))!.Password.Length);
     }
 
     [Fact]
@@ -174,6 +181,7 @@ public class JobTests
         var pending = Vm<PendingMembershipViewModel>();
         await pending.GotoPaymentPageCommand.ExecuteAsync(null);
         Assert.IsType<PaymentPage>(Shown);
+        Assert.DoesNotContain("Toast:", Screen);
         await pending.GotoHomeCommand.ExecuteAsync(null);
         Assert.IsType<HomePage>(Shown);
 

@@ -65,6 +65,7 @@ public class RuleTests
         await login.ClickRegisterCommand.ExecuteAsync(null);
         var register = Vm<RegisterPageViewModel>();
         await register.RegStep1Command.ExecuteAsync(null);
+        Assert.DoesNotContain("Toast:", Screen);
         Assert.Contains("Please Enter First Name", Screen);
         Assert.Contains("Please Enter Last Name", Screen);
         Assert.Contains("Mobile No Not Found", Screen);

@@ -30,7 +30,7 @@ public partial class HomePage : ContentPage
 			Application.Current.Quit();
 
         }, "Yes",
-                 duration: TimeSpan.FromTicks(2),
+                 duration: TimeSpan.FromSeconds(3),
                  visualOptions: snackbarOptions);
         return true;
     }

@@ -46,7 +46,7 @@ public partial class PaymentPageViewModel : BaseMVVM, IQueryAttributable
     {
         try
         {
-            if (query["VideoCatData"] is not null)
+            if (query.ContainsKey("VideoCatData") && query["VideoCatData"] is not null)
             {
                 SelectedVideoCat = (VideoCatDTO)query["VideoCatData"];
                 Title = $" Pay for {SelectedVideoCat.CatTitle}";

@@ -47,7 +47,7 @@ namespace GalmeVo.Services
                 ChkNetConnectivity();
 
                 var content = new StringContent(JsonConvert.SerializeObject(""), Encoding.UTF8, "application/json");
-                var response = await _httpClient.PostAsync($"{AppConstants.URL_SendOTP}?cCode={cCode}&mobileno={mobileno}&otp={otp}", content);
+                var response = await _httpClient.PostAsync($"{AppConstants.URL_SendOTP}?cCode={cCode}&mobileno={mobileno}", content);
                 if (response.IsSuccessStatusCode)
                 {
                     JSonData = await response.Content.ReadAsStringAsync();

@@ -261,6 +261,7 @@ namespace GalmeVo.Pages
                         var userSession = MasterClass.GetUserSession(loginResultDTO.Token);
                         userSession.RefreshToken = US.RefreshToken;
                         MasterClass.SetUserSession(userSession);
+                        US = userSession;
                         templateViewModel.SetHeadder();
                         if (userSession.Status == "D")
                         {

@@ -181,9 +181,7 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
         string password = string.Empty;
         string allchar = "g0hiw5xj" + "kl@7mn2o" + "a!3b9cd8" + "efpq4rst" + "uv6yz1";
 
-        password = allchar.Substring(RandomNumberGenerator.GetInt32(2, 30), 1) + allchar.Substring(RandomNumberGenerator.GetInt32(1, 5), 1) +
-                DateTime.Now.Second.ToString() + allchar.Substring(RandomNumberGenerator.GetInt32(6, 9), 1) +
-                allchar.Substring(RandomNumberGenerator.GetInt32(9, 12), 1) + allchar.Substring(RandomNumberGenerator.GetInt32(1, 5), 1);
+        password = RandomNumberGenerator.GetString(allchar, 16);
 
         return password;
     }
@@ -231,6 +229,7 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
     {
         try
         {
+            if (!query.ContainsKey("MobileNo")) return;
             string str = JsonConvert.DeserializeObject<string>(JsonConvert.SerializeObject(query["MobileNo"])) ?? "";
 
             this.NUserData.MobileNo = str;

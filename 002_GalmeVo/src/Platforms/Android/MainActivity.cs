@@ -13,8 +13,11 @@ namespace GalmeVo
         protected override void OnCreate(Bundle? savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            var channel = new NotificationChannel(Channel_ID, "GalmeVo Notifications", NotificationImportance.Default);
-            NotificationManagerCompat.From(this).CreateNotificationChannel(channel);
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+            {
+                var channel = new NotificationChannel(Channel_ID, "GalmeVo Notifications", NotificationImportance.Default);
+                NotificationManagerCompat.From(this).CreateNotificationChannel(channel);
+            }
         }
     }
 }
