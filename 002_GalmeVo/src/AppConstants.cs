@@ -16,7 +16,7 @@ namespace GalmeVo
         public static string URL_SendOTP = BASE_URL + @"api/Auth/SendOTP";
         public static string URL_VerifyOTP = BASE_URL + @"api/Auth/VerifyOTP";
         public static string URL_LOGIN = BASE_URL + @"api/Auth/Login";
-        public static string URL_RAFRESHTOKEN = BASE_URL + @"api/Auth/RefreshToken";
+        public static string URL_REFRESHTOKEN = BASE_URL + @"api/Auth/RefreshToken";
         public static string URL_REGISTER = BASE_URL + @"api/Auth/Register";
         public static string URL_CHANGE_PASSWORD = BASE_URL + @"api/Auth/ChangePassword";
         public static string URL_GetVideoCatList = BASE_URL + @"api/Video/GetVideoCatList";

@@ -32,7 +32,7 @@ public class RuleTests
         await Home();
         var api = AppServices.GetRequiredService<IMyApiService>();
         void Cache(int minutes) => MasterClass.SaveSettings("UserList_URL_GetVideoCatList", JsonConvert.SerializeObject(
-            new CashData { ExpDateTime = DateTime.UtcNow.AddMinutes(minutes), JsonString = "[{\"CatTitle\":\"Cached\"}]" }));
+            new CacheData { ExpDateTime = DateTime.UtcNow.AddMinutes(minutes), JsonString = "[{\"CatTitle\":\"Cached\"}]" }));
 
         Cache(5);
         Assert.Equal("Cached", Assert.Single(await api.GetVideoCatList()).CatTitle);

@@ -43,7 +43,7 @@ namespace GalmeVo
             userSession.UserRole = claims.First(b => b.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role").Value;
             userSession.FistName = claims.First(b => b.Type == "FistName").Value;
             userSession.LastName = claims.First(b => b.Type == "LastName").Value;
-            userSession.UserNameId = Int32.Parse(claims.First(b => b.Type == "UserNameId").Value.ToString());
+            userSession.UserNameId = Int32.Parse(claims.First(b => b.Type == "UserNameId").Value);
             userSession.Status = claims.First(b => b.Type == "Status").Value;
             userSession.ProfileImg = claims.First(b => b.Type == "ProfileImg").Value;
             userSession.Token = JWTToken;
@@ -67,7 +67,7 @@ namespace GalmeVo
                 userSession.UserRole = claims.First(b => b.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role").Value;
                 userSession.FistName = claims.First(b => b.Type == "FistName").Value;
                 userSession.LastName = claims.First(b => b.Type == "LastName").Value;
-                userSession.UserNameId = Int32.Parse(claims.First(b => b.Type == "UserNameId").Value.ToString());
+                userSession.UserNameId = Int32.Parse(claims.First(b => b.Type == "UserNameId").Value);
                 userSession.Status = claims.First(b => b.Type == "Status").Value;
                 userSession.ProfileImg = claims.First(b => b.Type == "ProfileImg").Value;
                 userSession.Token = u.Token;
@@ -198,7 +198,6 @@ namespace GalmeVo
             string sTempChars = String.Empty;
             for (int i = 0; i < iOTPLength; i++)
             {
-                int p = RandomNumberGenerator.GetInt32(0, saAllowedCharacters.Length);
                 sTempChars = saAllowedCharacters[RandomNumberGenerator.GetInt32(0, saAllowedCharacters.Length)];
                 sOTP += sTempChars;
             }

@@ -3,11 +3,11 @@ namespace GalmeVo.Pages;
 
 public partial class PaymentPage : ContentPage
 {
-    PaymentPageViewModel _viewMode;
+    PaymentPageViewModel _viewModel;
     public PaymentPage(PaymentPageViewModel viewModel)
     {
         InitializeComponent();
-        BindingContext = _viewMode = viewModel;
+        BindingContext = _viewModel = viewModel;
        
         IsBusy = true;
     }

@@ -28,7 +28,7 @@ public partial class PaymentPageViewModel : BaseMVVM, IQueryAttributable
         Title = "Payment";
     }
 
-    public void InIt()
+    public void Init()
     {
         IsShowWebView = false;
         Task.Run(() => LoadData());

@@ -40,7 +40,7 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
     {
         this.my_ApiService = My_ApiService;
         NUserData = new RegisterReq();
-        DateBOD=  DateTime.Now.AddYears(-10).ToString("dd-MMM-yyyy");
+        DateBOD=  DateTime.Now.AddYears(-10).ToString(MasterClass.DateFormat);
 		this.Img1 = "profile_skeleton.png";
         this.templateViewModel = templateViewModel;
         
@@ -66,7 +66,7 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
             try
             {
                 DateTime dateOfBirth = Convert.ToDateTime(DateBOD);
-                DateBOD = dateOfBirth.ToString("dd-MMM-yyyy");
+                DateBOD = dateOfBirth.ToString(MasterClass.DateFormat);
             }
             catch (Exception)
             {
@@ -178,12 +178,9 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
     }
     private string GenPasswords()
     {
-        string password = string.Empty;
         string allchar = "g0hiw5xj" + "kl@7mn2o" + "a!3b9cd8" + "efpq4rst" + "uv6yz1";
 
-        password = RandomNumberGenerator.GetString(allchar, 16);
-
-        return password;
+        return RandomNumberGenerator.GetString(allchar, 16);
     }
     [RelayCommand]
     async Task UpdateImag()
@@ -237,6 +234,6 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
 
 
         }
-        catch (Exception ex) { await MasterClass.ShowToast(ex.Message.ToString()); }
+        catch (Exception ex) { await MasterClass.ShowToast(ex.Message); }
     }
 }

@@ -34,7 +34,7 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
     private int batchSize = 10;
 
     [ObservableProperty]
-    public int currentFlightIndex = 1;
+    public int currentPageNo = 1;
 
     [ObservableProperty]
     private VideoCatDTO selectedVideoCatDTO;
@@ -56,7 +56,7 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
         {
             this.Title = this.SelectedVideoCatDTO.CatTitle;
             this.VideoLReq.VideoCatId = this.SelectedVideoCatDTO.VideoCatId;
-            this.VideoLReq.PageNo = this.CurrentFlightIndex;
+            this.VideoLReq.PageNo = this.CurrentPageNo;
             this.VideoLReq.PageSize= this.BatchSize;
             if (!this.VideoLReq.IsInfi)
             {
@@ -69,7 +69,7 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
                 {
                     this.VideoList.Add(i);
                 }
-                this.CurrentFlightIndex += 1;
+                this.CurrentPageNo += 1;
             }
             else if (!this.VideoLReq.IsInfi)
             {
@@ -114,9 +114,9 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
 
 
             this.VideoLReq = new VideoListReq();
-            this.CurrentFlightIndex = 1;
+            this.CurrentPageNo = 1;
             this.VideoLReq.VideoCatId = this.SelectedVideoCatDTO.VideoCatId;
-            this.VideoLReq.PageNo = this.CurrentFlightIndex;
+            this.VideoLReq.PageNo = this.CurrentPageNo;
             this.VideoLReq.PageSize = BatchSize;
             this.VideoList.Clear();
             this.Title = this.SelectedVideoCatDTO.CatTitle;
@@ -126,7 +126,7 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
         }
         catch (Exception ex)
         {
-            MasterClass.ShowToast(ex.Message.ToString()).Wait();
+            MasterClass.ShowToast(ex.Message).Wait();
         }
     }
 }

@@ -29,7 +29,7 @@ public partial class VideoPageViewModel : BaseMVVM, IQueryAttributable
         }
         catch (Exception ex)
         {
-            await MasterClass.ShowToast(ex.Message.ToString());
+            await MasterClass.ShowToast(ex.Message);
         }
         finally
         {

@@ -17,7 +17,7 @@ using System.Security.Claims;
 
 namespace GalmeVo.Services
 {
-    public class CashData
+    public class CacheData
     {
         public string Key { get; set; }
         public DateTime ExpDateTime { get; set; }
@@ -180,7 +180,7 @@ namespace GalmeVo.Services
             RegisterResponse tokenUser = new RegisterResponse();
               var content = new StringContent(JsonConvert.SerializeObject(RefreshToken), Encoding.UTF8, "application/json");
             AddHeaders(Token);
-            var response = await _httpClient.PostAsync(AppConstants.URL_RAFRESHTOKEN + "/?RefreshToken=" + RefreshToken, content);
+            var response = await _httpClient.PostAsync(AppConstants.URL_REFRESHTOKEN + "/?RefreshToken=" + RefreshToken, content);
             if (response.IsSuccessStatusCode)
             {
                 tokenUser = JsonConvert.DeserializeObject<RegisterResponse>(await response.Content.ReadAsStringAsync());
@@ -275,60 +275,60 @@ namespace GalmeVo.Services
 
 
 
-        #region npm_builder
+        #region Http
         private async Task<T> GetAsync<T>(string url, string key, int mins = 1, bool forceRefresh = false)
         {
-            CashData cashData = new CashData();
+            CacheData cacheData = new CacheData();
             try
             {
                 if (connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    cashData = GetCashData(key);
+                    cacheData = GetCacheData(key);
                 }
                 else
                 {
-                    if (forceRefresh == false && CashDataIsExpired(key) == false)
+                    if (forceRefresh == false && CacheDataIsExpired(key) == false)
                     {
-                        cashData = GetCashData(key);
+                        cacheData = GetCacheData(key);
                     }
                     else 
                     {
                         string token = await RefreshToken();
                         AddHeaders(token);
-                        cashData.JsonString = await _httpClient.GetStringAsync(url);
-                        SetCashData(key, mins, cashData.JsonString);
+                        cacheData.JsonString = await _httpClient.GetStringAsync(url);
+                        SetCacheData(key, mins, cacheData.JsonString);
                     }
                 }
-                if (!string.IsNullOrWhiteSpace(cashData.JsonString))
+                if (!string.IsNullOrWhiteSpace(cacheData.JsonString))
                 {
                     var settings = new JsonSerializerSettings
                     {
                         MissingMemberHandling = MissingMemberHandling.Ignore
                     };
-                    return JsonConvert.DeserializeObject<T>(cashData.JsonString, settings);
+                    return JsonConvert.DeserializeObject<T>(cacheData.JsonString, settings);
                 }
-                return await Task.FromResult(default(T));
+                return default(T);
             }
             catch (Exception)
             {
-                return await Task.FromResult(default(T));
+                return default(T);
             }
         }
 
         private async Task<T> PostAsync<T>(string url, string JsonString, string key, int mins = 1, bool forceRefresh = false)
         {
-            CashData cashData = new CashData();
+            CacheData cacheData = new CacheData();
             try
             {
                 if (connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    cashData = GetCashData(key);
+                    cacheData = GetCacheData(key);
                 }
                 else
                 {
-                    if (forceRefresh == false && CashDataIsExpired(key) == false)
+                    if (forceRefresh == false && CacheDataIsExpired(key) == false)
                     {
-                        cashData = GetCashData(key);
+                        cacheData = GetCacheData(key);
                     }
                     else
                     {
@@ -342,11 +342,11 @@ namespace GalmeVo.Services
                             MissingMemberHandling = MissingMemberHandling.Ignore
                         };
                         var result = JsonConvert.DeserializeObject<T>(jsonString, settings);
-                        cashData.JsonString = Convert.ToString(jsonString);
-                        SetCashData(key, mins, cashData.JsonString);
+                        cacheData.JsonString = jsonString;
+                        SetCacheData(key, mins, cacheData.JsonString);
                     }
                 }
-                if (!string.IsNullOrWhiteSpace(cashData.JsonString))
+                if (!string.IsNullOrWhiteSpace(cacheData.JsonString))
                 {
                     var settings = new JsonSerializerSettings
                     {
@@ -355,18 +355,18 @@ namespace GalmeVo.Services
 
                     if (typeof(T).FullName == "System.String")
                     {
-                        return (T)Convert.ChangeType(cashData.JsonString, typeof(T));
+                        return (T)Convert.ChangeType(cacheData.JsonString, typeof(T));
                     }
                     else
                     {
-                        return JsonConvert.DeserializeObject<T>(cashData.JsonString, settings);
+                        return JsonConvert.DeserializeObject<T>(cacheData.JsonString, settings);
                     }
                 }
-                return await Task.FromResult(default(T));
+                return default(T);
             }
             catch (Exception)
             {
-                return await Task.FromResult(default(T));
+                return default(T);
             }
         }
         #endregion
@@ -395,46 +395,46 @@ namespace GalmeVo.Services
         }
         #endregion
 
-        #region Cashing
-        private bool CashDataIsExpired(string key)
+        #region Caching
+        private bool CacheDataIsExpired(string key)
         {
-            bool isCashDataExpired = true;
-            if (GetCashData(key).ExpDateTime > DateTime.UtcNow)
+            bool isCacheDataExpired = true;
+            if (GetCacheData(key).ExpDateTime > DateTime.UtcNow)
             {
-                isCashDataExpired = false;
+                isCacheDataExpired = false;
             }
-            return isCashDataExpired;
+            return isCacheDataExpired;
         }
 
-        private CashData GetCashData(string key)
+        private CacheData GetCacheData(string key)
         {
-            CashData cashData = new CashData();
+            CacheData cacheData = new CacheData();
             try
             {
                 string temp = MasterClass.GetSettings(key) ?? "";
                 if (!string.IsNullOrWhiteSpace(temp))
                 {
-                    cashData = JsonConvert.DeserializeObject<CashData>(temp);
+                    cacheData = JsonConvert.DeserializeObject<CacheData>(temp);
                 }
             }
             catch (Exception)
             {
             }
-            return cashData;
+            return cacheData;
         }
 
-        private void SetCashData(string key, int mins, string JsonString)
+        private void SetCacheData(string key, int mins, string JsonString)
         {
             try
             {
                 if (!string.IsNullOrWhiteSpace(JsonString) && !string.IsNullOrWhiteSpace(key))
                 {
-                    CashData cashData = new CashData();
-                    cashData.ExpDateTime = DateTime.UtcNow.AddMinutes(mins);
-                    cashData.Key = key;
-                    cashData.JsonString = JsonString;
+                    CacheData cacheData = new CacheData();
+                    cacheData.ExpDateTime = DateTime.UtcNow.AddMinutes(mins);
+                    cacheData.Key = key;
+                    cacheData.JsonString = JsonString;
 
-                    MasterClass.SaveSettings(key, JsonConvert.SerializeObject(cashData));
+                    MasterClass.SaveSettings(key, JsonConvert.SerializeObject(cacheData));
                 }
             }
             catch (Exception)
@@ -460,8 +460,8 @@ namespace GalmeVo.Services
 
                     var jwt = jwtHandler.ReadToken(token);
                     DateTime dtTokenValidTo = jwt.ValidTo;
-                    var RelamingMinute = DateTime.UtcNow.AddMinutes(1);
-                    if (dtTokenValidTo < RelamingMinute)
+                    var RemainingMinute = DateTime.UtcNow.AddMinutes(1);
+                    if (dtTokenValidTo < RemainingMinute)
                     {
                         Token = token;
                     }
@@ -477,7 +477,7 @@ namespace GalmeVo.Services
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToString() == "User logout")
+                if (ex.Message == "User logout")
                 {
                     await Shell.Current.GoToAsync("//LoginPage");
                 }
