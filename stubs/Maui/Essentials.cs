@@ -82,6 +82,12 @@ namespace Microsoft.Maui.ApplicationModel
     {
         public static Android.App.Activity? CurrentActivity { get; internal set; }
     }
+
+    // The stand-in has no UI thread of its own: the work runs on the caller's thread.
+    public static class MainThread
+    {
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
+    }
 }
 
 namespace Microsoft.Maui.Networking

@@ -94,6 +94,14 @@ public class JobTests
         Assert.IsType<LoginPage>(Shown);
         await SignIn(Sunil, "sunil@456");
         Assert.IsType<HomePage>(Shown);
+
+        // Offline, a second change is refused, not answered with the first one's stored "OK".
+        await Shell.Current!.GoToAsync(nameof(ChangePassworodPage));
+        change = Vm<ChangePassworodPageViewModel>();
+        (change.UserName, change.OldPassword, change.NewPassword) = (Sunil, "sunil@456", "sunil@789");
+        ((Connectivity)Connectivity.Current).NetworkAccess = NetworkAccess.None;
+        await change.SaveCommand.ExecuteAsync(null);
+        Assert.Contains("Alert: Error! Network is Not Available", Screen);
     }
 
     [Fact]
@@ -127,6 +135,10 @@ public class JobTests
         Until(() => !list.IsBusy && list.VideoList.Count == 10);
         await list.ThresholdEventCommand.ExecuteAsync(null);
         Assert.Equal(12, list.VideoList.Count);
+        ((Connectivity)Connectivity.Current).NetworkAccess = NetworkAccess.None;
+        await list.ThresholdEventCommand.ExecuteAsync(null);
+        Assert.Contains("Toast: Video List: Please try some time", Screen);
+        ((Connectivity)Connectivity.Current).NetworkAccess = NetworkAccess.Internet;
 
         Shell.Current!.SendBackButtonPressed();
         await home.GoToVideoListDetailsCommand.ExecuteAsync(home.FreeVideoCatList[1]);
@@ -249,7 +261,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task Offline_CachedCategoriesAreServed_SignInIsRefused()
+    public async Task Offline_CachedCategoriesAreServed_NoneCachedIsNoData_SignInIsRefused()
     {
         await Home();
         ((Connectivity)Connectivity.Current).NetworkAccess = NetworkAccess.None;
@@ -257,6 +269,9 @@ public class JobTests
         var home = Vm<HomeViewModel>();
         Until(() => home.VideoCatList.Count == 1 && home.FreeVideoCatList.Count == 2);
         Assert.Contains("Toast: Network is Not Available", Screen);
+        MasterClass.SaveSettings("UserList_URL_GetVideoCatList", "");
+        await Shell.Current.GoToAsync("//HomePage");
+        Until(() => Vm<HomeViewModel>().IsNoData);
 
         await Shell.Current.GoToAsync("//LoginPage");
         await SignIn(Asha, "asha@123");

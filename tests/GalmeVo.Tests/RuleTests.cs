@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Networking;
 using Newtonsoft.Json;
+using NormeDex.DTO;
 using static GalmeVo.Tests.Phone;
 
 namespace GalmeVo.Tests;
@@ -82,7 +83,13 @@ public class RuleTests
         await SignIn(Meena, "meena@123");
         Assert.Contains("Alert: Error! Your membership is expired kindly recharge account or contact", Screen);
         Assert.IsType<LoginPage>(Shown);
+        Assert.Equal("", MasterClass.GetSettings("UserSession"));
 
+        // A session stored while the member was still active.
+        var signedIn = await AppServices.GetRequiredService<IMyApiService>().Login(new LoginReqDTO { UserName = Meena, Password = "meena@123" });
+        var session = MasterClass.GetUserSession(signedIn.Token);
+        session.RefreshToken = signedIn.RefreshToken;
+        MasterClass.SetUserSession(session);
         Start(fresh: false);
         Until(() => Screen.Contains("Toast: You have been successfully Logout out"));
         Assert.Contains("Alert: Error! Your Deactivated.", Screen);

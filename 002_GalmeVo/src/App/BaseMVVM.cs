@@ -5,6 +5,7 @@ namespace GalmeVo
     public partial class BaseMVVM : ObservableObject
     {
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(IsNotBusy))]
         bool isBusy;
         [ObservableProperty]
         string title;

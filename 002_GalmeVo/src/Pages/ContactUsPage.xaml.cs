@@ -2,7 +2,7 @@ namespace GalmeVo.Pages;
 
 public partial class ContactUsPage : ContentPage
 {
-    public bool IsBusy { get; set; }
+    public new bool IsBusy { get => base.IsBusy; set => base.IsBusy = value; }
     public ContactUsPage()
     {
         InitializeComponent();

@@ -2,7 +2,7 @@ namespace GalmeVo.Pages;
 
 public partial class HelpPage : ContentPage
 {
-    public bool IsBusy { get; set; }
+    public new bool IsBusy { get => base.IsBusy; set => base.IsBusy = value; }
     public HelpPage()
 	{
 		InitializeComponent();

@@ -32,7 +32,7 @@ public partial class HomeViewModel : BaseMVVM
 		{
 			userFullName = AppConstants.UserBasicDetail.FistName + " " + AppConstants.UserBasicDetail.LastName;
         }
-		_ = Task.Run(LoadData);
+		_ = MainThread.InvokeOnMainThreadAsync(LoadData);
     }
 
     private async Task LoadData()

@@ -176,13 +176,13 @@ namespace GalmeVo.Pages
                     {
                         var userSession = MasterClass.GetUserSession(loginResultDTO.Token);
                         userSession.RefreshToken = loginResultDTO.RefreshToken;
-                        MasterClass.SetUserSession(userSession);
-                        templateViewModel.SetHeadder();
                         if (userSession.Status == "D")
                         {
                             throw new Exception("Your membership is expired kindly recharge account or contact");
 
                         }
+                        MasterClass.SetUserSession(userSession);
+                        templateViewModel.SetHeadder();
                         MasterClass.SaveSettings("LoginReq", JsonConvert.SerializeObject(loginReqObj));
 
                         if (userSession.Status == "A" || userSession.Status == "E" || userSession.Status == "P")

@@ -207,7 +207,7 @@ public partial class RegisterPageViewModel : BaseMVVM, IQueryAttributable
                     return image;
                 });
 
-                var ms = await Result.OpenReadAsync();
+                using (var ms = await Result.OpenReadAsync())
                 {
                     ms.CopyTo(memoryStream);
                 }

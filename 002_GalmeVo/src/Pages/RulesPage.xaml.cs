@@ -8,7 +8,7 @@ namespace GalmeVo.Pages;
 
 public partial class RulesPage : ContentPage
 {
-    public bool IsBusy { get; set; }
+    public new bool IsBusy { get => base.IsBusy; set => base.IsBusy = value; }
     public RulesPage()
     {
         InitializeComponent();

@@ -82,6 +82,7 @@ public partial class VideoListPageViewModel : BaseMVVM, IQueryAttributable
         catch (Exception ex)
         {
             IsBusy = false;
+            await MasterClass.ShowToast("Video List: Please try some time");
         }
     }
     [RelayCommand]

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using NormeDex;
 using NormeDex.DTO;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using Microsoft.Maui;
 using System.Reflection.PortableExecutable;
@@ -179,8 +180,9 @@ namespace GalmeVo.Services
             ChkNetConnectivity();
             RegisterResponse tokenUser = new RegisterResponse();
               var content = new StringContent(JsonConvert.SerializeObject(RefreshToken), Encoding.UTF8, "application/json");
-            AddHeaders(Token);
-            var response = await _httpClient.PostAsync(AppConstants.URL_REFRESHTOKEN + "/?RefreshToken=" + RefreshToken, content);
+            var request = new HttpRequestMessage(HttpMethod.Post, AppConstants.URL_REFRESHTOKEN + "/?RefreshToken=" + RefreshToken) { Content = content };
+            AddHeaders(request.Headers, Token);
+            var response = await _httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
                 tokenUser = JsonConvert.DeserializeObject<RegisterResponse>(await response.Content.ReadAsStringAsync());
@@ -192,6 +194,7 @@ namespace GalmeVo.Services
         #region ChangePassword
         public async Task<ChangePasswordResponse> ChangePassword(ChangePasswordReq Request)
         {
+            ChkNetConnectivity();
             string JsonString = JsonConvert.SerializeObject(Request);
             return await this.PostAsync<ChangePasswordResponse>(AppConstants.URL_CHANGE_PASSWORD, JsonString, "ChangePassword", 1, true);
         }
@@ -205,7 +208,7 @@ namespace GalmeVo.Services
             try
             {
                 ChkNetConnectivity(true);
-                OutData = await GetAsync<List<VideoCatDTO>>(AppConstants.URL_GetVideoCatList, "UserList_URL_GetVideoCatList", 10, false);
+                OutData = await GetAsync<List<VideoCatDTO>>(AppConstants.URL_GetVideoCatList, "UserList_URL_GetVideoCatList", 10, false) ?? new List<VideoCatDTO>();
             }
             catch (Exception ex)
             {
@@ -294,8 +297,9 @@ namespace GalmeVo.Services
                     else 
                     {
                         string token = await RefreshToken();
-                        AddHeaders(token);
-                        cacheData.JsonString = await _httpClient.GetStringAsync(url);
+                        var request = new HttpRequestMessage(HttpMethod.Get, url);
+                        AddHeaders(request.Headers, token);
+                        cacheData.JsonString = await (await _httpClient.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         SetCacheData(key, mins, cacheData.JsonString);
                     }
                 }
@@ -334,8 +338,9 @@ namespace GalmeVo.Services
                     {
                         string token = await RefreshToken();
                         var content = new StringContent(JsonString, Encoding.UTF8, "application/json");
-                        AddHeaders(token);
-                        var response = await _httpClient.PostAsync(url, content);
+                        var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = content };
+                        AddHeaders(request.Headers, token);
+                        var response = await _httpClient.SendAsync(request);
                         string jsonString = await response.Content.ReadAsStringAsync();
                         var settings = new JsonSerializerSettings
                         {
@@ -343,7 +348,8 @@ namespace GalmeVo.Services
                         };
                         var result = JsonConvert.DeserializeObject<T>(jsonString, settings);
                         cacheData.JsonString = jsonString;
-                        SetCacheData(key, mins, cacheData.JsonString);
+                        if (response.IsSuccessStatusCode)
+                            SetCacheData(key, mins, cacheData.JsonString);
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(cacheData.JsonString))
@@ -373,24 +379,24 @@ namespace GalmeVo.Services
 
 
         #region common
-        private void AddHeaders(string Token)
+        private void AddHeaders(HttpRequestHeaders headers, string Token)
         {
             string AuthToken = "Bearer " + Token;
-            var authorization = _httpClient.DefaultRequestHeaders.FirstOrDefault(x => x.Key == "Authorization");
+            var authorization = headers.FirstOrDefault(x => x.Key == "Authorization");
             if (authorization.Value != null)
             {
                 if (string.IsNullOrWhiteSpace(authorization.Value.FirstOrDefault(x => x == AuthToken)))
                 {
-                    _httpClient.DefaultRequestHeaders.Remove("Authorization");
-                    _httpClient.DefaultRequestHeaders.Remove("my-token");
-                    _httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthToken);
-                    _httpClient.DefaultRequestHeaders.Add("my-token", Token);
+                    headers.Remove("Authorization");
+                    headers.Remove("my-token");
+                    headers.TryAddWithoutValidation("Authorization", AuthToken);
+                    headers.Add("my-token", Token);
                 }
             }
             else
             {
-                _httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthToken);
-                _httpClient.DefaultRequestHeaders.Add("my-token", Token);
+                headers.TryAddWithoutValidation("Authorization", AuthToken);
+                headers.Add("my-token", Token);
             }
         }
         #endregion
